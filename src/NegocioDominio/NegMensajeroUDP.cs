@@ -49,7 +49,7 @@ namespace CoreObrorio.Negocio.Protocolo.UDP
         {
             vgTerminar = true;
             Thread.Sleep(2000);
-            vgHiloVerificador.Abort();
+            vgHiloVerificador.Join();
         }
 
         private void Verificador()
@@ -228,6 +228,7 @@ namespace CoreObrorio.Negocio.Protocolo.UDP
                 poMensaje.PrototipoMensaje = PrototipoMensaje.Accion;
                 poMensaje.TipoEstacionEnviaMensaje = TipoEstacion.ServidorADispo;
                 poMensaje.NumeroGrupo = piGrupo;
+                poMensaje.IP = piDispositivo.IP;
 
                 switch (poMensaje.Operacion.TipoOperacion)
                 {
@@ -259,8 +260,8 @@ namespace CoreObrorio.Negocio.Protocolo.UDP
             Byte[] vlIdentificador = new Byte[4];
             vlIdentificador[0] = 0;
             vlIdentificador[1] = 0;
-            vlIdentificador[2] = piIdentificadorAlto;
-            vlIdentificador[3] = piIdentificadorBajo;
+            vlIdentificador[1] = piIdentificadorAlto;
+            vlIdentificador[0] = piIdentificadorBajo;
             return System.BitConverter.ToInt32(vlIdentificador, 0);
         }
 
@@ -293,6 +294,7 @@ namespace CoreObrorio.Negocio.Protocolo.UDP
 
             if (vlCifrar)
             {                
+                piMensaje.MensajeDecifrado = new Byte[piMensaje.MensajeCifrado.Length];
                 piMensaje.MensajeDecifrado[0] = piMensaje.MensajeCifrado[0];
                 for (int vlCont = 1; vlCont < piMensaje.MensajeCifrado.Length; vlCont++)
                     piMensaje.MensajeDecifrado[vlCont] = (Byte)(piMensaje.MensajeDecifrado[0] ^ piMensaje.MensajeCifrado[vlCont]);
@@ -600,6 +602,10 @@ namespace CoreObrorio.Negocio.Protocolo.UDP
                         poMensaje.SegundosRetornoEstadoOriginal = piDispositivo.Cerraduras[0].TiempoRetorno;
                         break;
                     case TipoMensajeUDP.CambiarEstadoSalidasDigitalesGrupo:
+                        List<Cerradura> vlCerradurasGrupo = piDispositivo.Cerraduras.Where(vlCerradura => vlCerradura.Grupo == poMensaje.NumeroGrupo).ToList();
+                        foreach (Cerradura vlCerradura in vlCerradurasGrupo)
+                            poMensaje.EstadoGrupo[vlCerradura.NumeroPuertoDispositivo % 8] = poMensaje.Operacion.TipoOperacion == TipoOperacion.AbrirPuerta;
+                        poMensaje.SegundosRetornoEstadoOriginal = vlCerradurasGrupo[0].TiempoRetorno;
                         break;
                     case TipoMensajeUDP.LeerEstadoEntradaDigitalUnica:
                         break;

@@ -80,6 +80,9 @@ namespace CoreObrorio.CAD
                 while (loReader.Read())
                 {
                     loOperacion = new Operacion();
+                    loOperacion.Usuario = new Usuario();
+                    loOperacion.Gabinete = new Gabinete();
+                    loOperacion.MensajeGSM = new Dominio.Mensajes.GSM.MensajeGSM(vgLog);
                     loOperacion.Id = Convert.ToInt32(loReader[0]);
                     loOperacion.Usuario.Id = Convert.ToInt32(loReader[1]);
                     loOperacion.Gabinete.Id = Convert.ToInt32(loReader[2]);

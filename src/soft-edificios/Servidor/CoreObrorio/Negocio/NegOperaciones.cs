@@ -45,7 +45,7 @@ namespace CoreObrorio.Negocio
         {
             if (this.vgHiloCargaOperaciones.IsAlive)
             {
-                this.vgHiloCargaOperaciones.Abort();
+                this.vgHiloCargaOperaciones.Join();
             }
         }
 
