@@ -66,6 +66,11 @@ namespace System.Data.SqlClient
             get { return vgParametros; }
         }
 
+        public SqlTransaction Transaction
+        {
+            set { vgComando.Transaction = value.Transaccion; }
+        }
+
         public SqlDataReader ExecuteReader()
         {
             return new SqlDataReader(vgComando.ExecuteReader());
@@ -132,25 +137,30 @@ namespace System.Data.SqlClient
         {
             get { return vgLector[piOrdinal]; }
         }
+
+        public void Close()
+        {
+            vgLector.Close();
+        }
     }
 
     public sealed class SqlTransaction
     {
-        private readonly MySqlTransaction vgTransaccion;
+        internal readonly MySqlTransaction Transaccion;
 
         internal SqlTransaction(MySqlTransaction piTransaccion)
         {
-            vgTransaccion = piTransaccion;
+            Transaccion = piTransaccion;
         }
 
         public void Commit()
         {
-            vgTransaccion.Commit();
+            Transaccion.Commit();
         }
 
         public void Rollback()
         {
-            vgTransaccion.Rollback();
+            Transaccion.Rollback();
         }
     }
 }

@@ -17,6 +17,7 @@ namespace CoreObrorio.Pruebas
     public class CargaOperaciones
     {
         internal readonly List<MensajeUDP> Mensajes = new List<MensajeUDP>();
+        internal readonly NegMensajeroUDP Mensajero;
 
         public CargaOperaciones()
         {
@@ -31,12 +32,12 @@ namespace CoreObrorio.Pruebas
                 + " VALUES (1, 1, 3, 5), (2, 2, 2, 9), (2, 2, 0, 7);"
                 + " INSERT INTO Operacion (IdUsuario, IdGabinete, IdPuerta, IdTipoOperacion, IdEstadoOperacion, FechaHora)"
                 + " VALUES (1, 1, 1, 1, 4, NOW()), (1, 1, 1, 2, 4, NOW()), (1, 1, 2, 1, 4, NOW()), (1, 1, 1, 1, 3, NOW());");
-            NegMensajeroUDP vlMensajero = new NegMensajeroUDP(vlLog);
+            Mensajero = new NegMensajeroUDP(vlLog);
             NegOperaciones vlOperaciones = NegOperaciones.Instancia(vlLog);
             vlOperaciones.IniciarCargaOperaciones();
             vlOperaciones.DetenerCargaOperaciones();
-            while (vlMensajero.ExistenMensajesSalida())
-                Mensajes.Add(vlMensajero.SacarMensajeCola());
+            while (Mensajero.ExistenMensajesSalida())
+                Mensajes.Add(Mensajero.SacarMensajeCola());
         }
     }
 
@@ -132,6 +133,34 @@ namespace CoreObrorio.Pruebas
 
             MensajeUDP vlRespuesta = Assert.Single(vlRespuestas);
             Assert.Equal(9, Decifrar(vlRespuesta.MensajeCifrado)[2]);
+        }
+
+        /// <summary>
+        /// Espera la siguiente respuesta del mensajero en marcha y la saca de la cola, como el programa al enviarla
+        /// </summary>
+        private static byte[] SacarRespuesta(NegMensajeroUDP piMensajero)
+        {
+            Stopwatch vlReloj = Stopwatch.StartNew();
+            while (!piMensajero.ExistenMensajesSalida() && vlReloj.ElapsedMilliseconds < 10000)
+                Thread.Sleep(10);
+            return Decifrar(piMensajero.SacarMensajeCola().MensajeCifrado);
+        }
+
+        [Fact]
+        public void RespuestaDelDispositivoAUnaOrdenEnviada_EsSuConfirmacionYNoSeResponde()
+        {
+            NegMensajeroUDP vlMensajero = vgCarga.Mensajero;
+            vlMensajero.IniciarNegocio();
+            // el dispositivo 258 devuelve las ordenes de salida unica enviadas; luego envia dos KeepAlive
+            vlMensajero.RecepcionarMensajeCola(Cifrar(0x61, 1, 2, 1, 1, 1, 3, 3, 1, 5), IPAddress.Loopback);
+            vlMensajero.RecepcionarMensajeCola(Cifrar(0x5A, 1, 2, 1, 1, 13, 0), IPAddress.Loopback);
+            byte[] vlPrimera = SacarRespuesta(vlMensajero);
+            vlMensajero.RecepcionarMensajeCola(Cifrar(0x3C, 1, 2, 1, 1, 13, 0), IPAddress.Loopback);
+            byte[] vlSegunda = SacarRespuesta(vlMensajero);
+            vlMensajero.DetenerNegocio();
+
+            Assert.Equal(new byte[] { 13, 13 }, new[] { vlPrimera[5], vlSegunda[5] });
+            Assert.False(vlMensajero.ExistenMensajesSalida());
         }
     }
 }

@@ -51,14 +51,32 @@ namespace CoreObrorio.Pruebas
         [InlineData(vgCabecera2, "TORRE1 2 1 1234", "OK", "AT+CMGD=2")]
         [InlineData(vgCabecera3, "ABRIR TORRE1", "OK", "AT+CMGD=3")]
         [InlineData(vgCabecera1, "TORRE1 2 1 1234", "ERROR", null)]
-        public void ProcesarMensajes_NoGuardaNadaConCelularDesconocidoTextoMalFormadoORespuestaError(
+        [InlineData(vgCabecera1, "TORRE1 2 1 1234", null, null)]
+        public void ProcesarMensajes_NoGuardaNadaConCelularDesconocidoTextoMalFormadoRespuestaErrorOIncompleta(
             string piCabecera, string piTexto, string piTerminacion, string piBorrado)
         {
-            NegModemGSM vlModem = ProcesarRespuesta("AT+CMGL", piCabecera, piTexto, "", piTerminacion);
+            NegModemGSM vlModem = ProcesarRespuesta(new[] { "AT+CMGL", piCabecera, piTexto, "", piTerminacion }.Where(l => l != null).ToArray());
 
             Assert.Equal(new[] { "AT+CMGF=1 \r", "AT+CMGL", piBorrado }.Where(c => c != null), vlModem.VgMensajesSalida.ToArray());
             Assert.Equal(0L, BaseDatos.Ejecutar("SELECT COUNT(*) FROM MensajeGSM"));
             Assert.Equal(0L, BaseDatos.Ejecutar("SELECT COUNT(*) FROM Operacion"));
+        }
+
+        [Fact]
+        public void ProcesarMensajes_SiFallaGuardarElMensaje_NoBorraElSMS()
+        {
+            BaseDatos.Ejecutar("CREATE OR REPLACE TRIGGER FallaGuardarMensaje BEFORE INSERT ON MensajeGSM FOR EACH ROW"
+                + " SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'falla al guardar'");
+            try
+            {
+                NegModemGSM vlModem = ProcesarRespuesta("AT+CMGL", vgCabecera1, "TORRE1 2 1 1234", "", "OK");
+
+                Assert.Equal(new[] { "AT+CMGF=1 \r", "AT+CMGL" }, vlModem.VgMensajesSalida.ToArray());
+            }
+            finally
+            {
+                BaseDatos.Ejecutar("DROP TRIGGER FallaGuardarMensaje");
+            }
         }
 
         [Fact]

@@ -4,6 +4,7 @@ using CoreObrorio.Negocio.ArgumentoEventos;
 using CoreObrorio.Patrones.Observer;
 using log4net;
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
@@ -16,24 +17,24 @@ namespace CoreObrorio.Negocio.Protocolo.UDP
     public class NegMensajeroUDP : ObrorioBase, IObservador
     {
         Queue<MensajeUDP> vgColaEntradaDispositivos;
-        Queue<MensajeUDP> vgColaSalidaDispositivos;
-        Queue<MensajeUDP> vgMensajesRecibidos;
+        ConcurrentQueue<MensajeUDP> vgColaSalidaDispositivos;
+        ConcurrentQueue<MensajeUDP> vgMensajesRecibidos;
         List<MensajeUDP> vgMensajesConfirmacion;
         Thread vgHiloVerificador;
 
         NegOperaciones vgNegOperaciones;
         CAD.CADContenidoLlave vgCADContenidoLlave;
         Dictionary<Byte, Byte> vgLlaves = new Dictionary<byte, byte>();
-        bool vgTerminar = false;
+        volatile bool vgTerminar = false;
         MensajeUDP vgMensajeUDP = null;
 
         public NegMensajeroUDP(ILog piLog)
             : base(piLog)
         {
             vgColaEntradaDispositivos = new Queue<MensajeUDP>();
-            vgColaSalidaDispositivos = new Queue<MensajeUDP>();
+            vgColaSalidaDispositivos = new ConcurrentQueue<MensajeUDP>();
             vgMensajesConfirmacion = new List<MensajeUDP>();
-            vgMensajesRecibidos = new Queue<MensajeUDP>();
+            vgMensajesRecibidos = new ConcurrentQueue<MensajeUDP>();
             vgHiloVerificador = new Thread(Verificador);
             vgNegOperaciones = NegOperaciones.Instancia(piLog);
             vgNegOperaciones.AgregarObservador(this);            
@@ -56,9 +57,9 @@ namespace CoreObrorio.Negocio.Protocolo.UDP
         {
             while (!vgTerminar)
             {
-                if (vgMensajesRecibidos.Count > 0)
+                MensajeUDP vlMensaje;
+                if (vgMensajesRecibidos.TryDequeue(out vlMensaje))
                 {
-                    MensajeUDP vlMensaje = vgMensajesRecibidos.Dequeue();
                     // hace la validacion de los checksum
                     if (!VerificarMensajeValido(vlMensaje))
                     {
@@ -67,7 +68,9 @@ namespace CoreObrorio.Negocio.Protocolo.UDP
                         continue;
                     }
 
-                    var vlMensajesPorConfirmar = vgMensajesConfirmacion.Where(vlMensajePorConfirmar => object.Equals(vlMensajePorConfirmar.IP, vlMensaje.IP) && vlMensajePorConfirmar.TipoMensajeUDP == vlMensaje.TipoMensajeUDP);
+                    List<MensajeUDP> vlMensajesPorConfirmar;
+                    lock (vgMensajesConfirmacion)
+                        vlMensajesPorConfirmar = vgMensajesConfirmacion.Where(vlMensajePorConfirmar => object.Equals(vlMensajePorConfirmar.IP, vlMensaje.IP) && vlMensajePorConfirmar.TipoMensajeUDP == vlMensaje.TipoMensajeUDP).ToList();
                     if (vlMensajesPorConfirmar.Count() > 0)
                     {
                         vlMensaje.PrototipoMensaje = PrototipoMensaje.Confirmacion;
@@ -88,6 +91,7 @@ namespace CoreObrorio.Negocio.Protocolo.UDP
         {
             MensajeUDP vlMensajeConfirmacion = piMensaje.Clone();
             vlMensajeConfirmacion.TipoEstacionEnviaMensaje = TipoEstacion.ServidorADispo;
+            vlMensajeConfirmacion.PrototipoMensaje = PrototipoMensaje.Confirmacion;
             if (vlMensajeConfirmacion.NecesitaConfirmacionEspecial)
                 CompletarMensajeConfirmacion(vlMensajeConfirmacion);
 
@@ -99,20 +103,23 @@ namespace CoreObrorio.Negocio.Protocolo.UDP
         {
             bool vlResultado = false;
 
-            if (CrearMensajeDecifrado(poMensaje))
-                if (CrearChecksumDecifrado(poMensaje))
-                    // cifra en arreglo de bytes del mensaje ya con el checksum
-                    vlResultado = CifrarMensaje(poMensaje);
+            // vgMensajeUDP y vgLlaves son compartidos por el hilo verificador y el que notifica las operaciones
+            lock (vgLlaves)
+                if (CrearMensajeDecifrado(poMensaje))
+                    if (CrearChecksumDecifrado(poMensaje))
+                        // cifra en arreglo de bytes del mensaje ya con el checksum
+                        vlResultado = CifrarMensaje(poMensaje);
 
             return vlResultado;
         }
 
         public void EliminarMensajesConfirmacion(IEnumerable<MensajeUDP> piMensajeAEliminar)
         {
-            foreach (MensajeUDP vlMensaje in piMensajeAEliminar)
-                if (vgMensajesConfirmacion.Remove(vlMensaje))
-                    // Se elimina del listado de observadores
-                    vlMensaje.EliminarObservador(this);
+            lock (vgMensajesConfirmacion)
+                foreach (MensajeUDP vlMensaje in piMensajeAEliminar)
+                    if (vgMensajesConfirmacion.Remove(vlMensaje))
+                        // Se elimina del listado de observadores
+                        vlMensaje.EliminarObservador(this);
             
         }
 
@@ -121,11 +128,14 @@ namespace CoreObrorio.Negocio.Protocolo.UDP
         /// </summary>
         public MensajeUDP SacarMensajeCola()
         {
-            MensajeUDP vlMensajeUDP = vgColaSalidaDispositivos.Dequeue();
-            if (vlMensajeUDP.PrototipoMensaje == PrototipoMensaje.Confirmacion)
+            MensajeUDP vlMensajeUDP;
+            vgColaSalidaDispositivos.TryDequeue(out vlMensajeUDP);
+            // las acciones enviadas esperan la confirmacion del dispositivo
+            if (vlMensajeUDP.PrototipoMensaje == PrototipoMensaje.Accion)
             {
                 vlMensajeUDP.AgregarObservador(this);
-                vgMensajesConfirmacion.Add(vlMensajeUDP);
+                lock (vgMensajesConfirmacion)
+                    vgMensajesConfirmacion.Add(vlMensajeUDP);
             }
 
             return vlMensajeUDP;
@@ -272,10 +282,11 @@ namespace CoreObrorio.Negocio.Protocolo.UDP
         {
             #region cargar llaves de encriptacion
 
-            if (vgLlaves.Count <= 0)
-                // carga las llaves de encriptacion desde este valor hasta este valor
-                for (int vlValorLlave = 0; vlValorLlave <= Byte.MaxValue; vlValorLlave++)
-                    vgLlaves.Add((Byte)vlValorLlave, (Byte)vlValorLlave);
+            lock (vgLlaves)
+                if (vgLlaves.Count <= 0)
+                    // carga las llaves de encriptacion desde este valor hasta este valor
+                    for (int vlValorLlave = 0; vlValorLlave <= Byte.MaxValue; vlValorLlave++)
+                        vgLlaves.Add((Byte)vlValorLlave, (Byte)vlValorLlave);
 
             #endregion
 

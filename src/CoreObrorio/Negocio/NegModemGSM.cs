@@ -84,6 +84,8 @@ namespace CoreObrorio.Negocio
 		                    catch (Exception vlExcepcion)
 						    {
 						        vgLog.Error("Error al realizar la transaccion de convertir un mensaje GSM a operacion.",vlExcepcion);
+						        // el SMS queda en el modem para leerlo de nuevo
+						        continue;
 						    }
 						}
 				    }
@@ -110,7 +112,8 @@ namespace CoreObrorio.Negocio
             {
                 do
                 {
-                    vlSiquiente = vgMensajesEntrada.Dequeue();
+                    // una lectura incompleta del modem termina el mensaje como una linea vacia
+                    vlSiquiente = vgMensajesEntrada.Count > 0 ? vgMensajesEntrada.Dequeue() : string.Empty;
                     if ( EsCabeceraMensaje(vlSiquiente) )
                     {
                         vlMensajeGSM.ContenidoMultiple.Add(CrearMensajeEntrada(vlSiquiente));

@@ -25,12 +25,14 @@ namespace CoreObrorio.CAD
                 SqlCommand vCommand = SingletonConex.Instancia.CreateCommand();
                 vCommand.CommandType = CommandType.StoredProcedure;
                 vCommand.CommandText = "uspCargarDispositivosPorProtocolo";
+                vCommand.Parameters.Add( new SqlParameter( "@TipoProtocolo", piTipoProtocolo ) );
 
                 SingletonConex.Instancia.Open();
                 SqlDataReader vReader = vCommand.ExecuteReader();
                 while ( vReader.Read() ) {
 
                     Dispositivo vDispositivo = new Dispositivo();
+                    vDispositivo.Gabinete = new Gabinete();
 
                     //información relativa al dispositivo
                     vDispositivo.Id = Convert.ToInt32( vReader[ "Id"] );

@@ -29,6 +29,7 @@ namespace CoreObrorio.CAD
                 SqlDataReader loReader;
                 Cerradura loCerradura;
 
+                SingletonConex.Instancia.Open();
                 foreach (int p_IdPuerta in piIdPuerta)
                 {
                     liIdPuerta = p_IdPuerta;
@@ -36,7 +37,6 @@ namespace CoreObrorio.CAD
                     loCommand.CommandType = CommandType.StoredProcedure;
                     loCommand.CommandText = "uspCargarCerradurasActivasXIdPuerta";
                     loCommand.Parameters.Add(new SqlParameter("@IdPuerta", liIdPuerta));
-                    SingletonConex.Instancia.Open();
                     loReader = loCommand.ExecuteReader();
                     while (loReader.Read())
                     {
@@ -74,6 +74,7 @@ namespace CoreObrorio.CAD
                         loCerradura.Descripcion = loReader[7].ToString();
                         loCerraduras.Add(loCerradura);
                     }
+                    loReader.Close();
                 }
             }
             catch (Exception p_oEx)

@@ -32,6 +32,7 @@ namespace CoreObrorio.CAD
                 {
                     loTipoAlimentacion = (TipoAlimentacion)p_TipoOperacion;
                     loCommand = SingletonConex.Instancia.CreateCommand();
+                    loCommand.Transaction = loTransaction;
                     loCommand.CommandType = CommandType.StoredProcedure;
                     loCommand.CommandText = "uspAbortarOperacion";
                     loCommand.Parameters.Add(new SqlParameter("@TipoOperacion", (int)loTipoAlimentacion));
