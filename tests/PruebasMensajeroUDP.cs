@@ -94,6 +94,16 @@ namespace CoreObrorio.Pruebas
             Assert.Equal(new byte[] { vlBytes[0], 1, 0x2C, 1, 0, 2, 3, 0, 0b101, 7 }, vlBytes.Take(vlBytes.Length - 1));
         }
 
+        /// <summary>
+        /// Espera, hasta 10 segundos, a que el mensajero en marcha tenga una respuesta en la cola de salida
+        /// </summary>
+        private static void EsperarRespuesta(NegMensajeroUDP piMensajero)
+        {
+            Stopwatch vlReloj = Stopwatch.StartNew();
+            while (!piMensajero.ExistenMensajesSalida() && vlReloj.ElapsedMilliseconds < 10000)
+                Thread.Sleep(10);
+        }
+
         private static List<MensajeUDP> Recibir(params byte[][] piDatagramas)
         {
             NegMensajeroUDP vlMensajero = new NegMensajeroUDP(vgLog);
@@ -102,9 +112,7 @@ namespace CoreObrorio.Pruebas
             foreach (byte[] vlDatagrama in piDatagramas)
                 vlMensajero.RecepcionarMensajeCola(vlDatagrama, IPAddress.Loopback);
             // el ultimo datagrama es valido: su respuesta llega despues de las de los anteriores
-            Stopwatch vlReloj = Stopwatch.StartNew();
-            while (!vlMensajero.ExistenMensajesSalida() && vlReloj.ElapsedMilliseconds < 10000)
-                Thread.Sleep(10);
+            EsperarRespuesta(vlMensajero);
             vlMensajero.DetenerNegocio();
             while (vlMensajero.ExistenMensajesSalida())
                 vlRespuestas.Add(vlMensajero.SacarMensajeCola());
@@ -140,9 +148,7 @@ namespace CoreObrorio.Pruebas
         /// </summary>
         private static byte[] SacarRespuesta(NegMensajeroUDP piMensajero)
         {
-            Stopwatch vlReloj = Stopwatch.StartNew();
-            while (!piMensajero.ExistenMensajesSalida() && vlReloj.ElapsedMilliseconds < 10000)
-                Thread.Sleep(10);
+            EsperarRespuesta(piMensajero);
             return Decifrar(piMensajero.SacarMensajeCola().MensajeCifrado);
         }
 
