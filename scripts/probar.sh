@@ -8,5 +8,5 @@ if ! command -v mariadbd >/dev/null 2>&1; then
     DEBIAN_FRONTEND=noninteractive apt-get install -y -q mariadb-server
 fi
 service mariadb start
-mariadb < src/soft-edificios/Servidor/BaseDatos/ServidorCliente.sql
+mariadb < src/BaseDatos/ServidorCliente.sql
 dotnet test CoreObrorio.slnx
