@@ -80,10 +80,10 @@ namespace CoreObrorio.CAD
             catch (Exception p_oEx)
             {
                 string lsIdPuertas = string.Empty;
-                foreach (int lsIdPuerta in piIdPuerta) 
+                foreach (int liIdPuerta in piIdPuerta) 
                 {
                     lsIdPuertas += !string.IsNullOrEmpty(lsIdPuertas) ? ", " : "";
-                    lsIdPuertas += lsIdPuerta.ToString();
+                    lsIdPuertas += liIdPuerta.ToString();
                 }
 
                 vgLog.Error(string.Format("Error la cargar las cerraduras activas para las puertas: {0}",

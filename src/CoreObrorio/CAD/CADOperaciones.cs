@@ -65,7 +65,7 @@ namespace CoreObrorio.CAD
         public List<Operacion> CargarOperaciones(EstadoOperacion piEstadoOperacion)
         {
             int liIdPuerta = 0, liIdDispositivo = 0;
-            List<Operacion> loOperacones = new List<Operacion>();
+            List<Operacion> loOperaciones = new List<Operacion>();
             Operacion loOperacion = null;
             try
             {
@@ -113,7 +113,7 @@ namespace CoreObrorio.CAD
                         loOperacion.Gabinete.Dispositivos.Add(loDispositivo);
                     }
                     loOperacion.GeneraNotificacion = Convert.ToBoolean(loReader[15]);
-                    loOperacones.Add(loOperacion);
+                    loOperaciones.Add(loOperacion);
                 }
             }
             catch (Exception p_oEx)
@@ -124,7 +124,7 @@ namespace CoreObrorio.CAD
             {
                 SingletonConex.Instancia.Close();
             }
-            return loOperacones;
+            return loOperaciones;
         }
         #endregion
     }

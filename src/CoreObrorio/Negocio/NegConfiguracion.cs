@@ -14,7 +14,7 @@ namespace CoreObrorio.Negocio
 
         }
 
-        #region Regision Protocolo
+        #region Protocolo
 
         public List<ProtocoloComunicacion> CargarProtocolosAptosComunicacion()
         {

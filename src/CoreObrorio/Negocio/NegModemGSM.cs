@@ -99,13 +99,13 @@ namespace CoreObrorio.Negocio
 		private bool ValidarCelular(MensajeGSM piMensajeGSM)
 		{
 			bool vlResultado = false;
-			CADModemGSM piCadGSM = new CADModemGSM(vgLog);
-			vlResultado = piCadGSM.ValidarCelularUsuarioGabinete(piMensajeGSM);
+			CADModemGSM vlCADModemGSM = new CADModemGSM(vgLog);
+			vlResultado = vlCADModemGSM.ValidarCelularUsuarioGabinete(piMensajeGSM);
 			return vlResultado;
 		}
         private MensajeGSM CrearMensajeEntrada(string piCabeceraMensaje)
         {
-            string vlSiquiente = string.Empty;
+            string vlSiguiente = string.Empty;
             MensajeGSM vlMensajeGSM =  new MensajeGSM(vgLog);
             vlMensajeGSM.ContenidoCabecera = piCabeceraMensaje;
             if ( vlMensajeGSM.RequiereContenido )
@@ -113,16 +113,16 @@ namespace CoreObrorio.Negocio
                 do
                 {
                     // una lectura incompleta del modem termina el mensaje como una linea vacia
-                    vlSiquiente = vgMensajesEntrada.Count > 0 ? vgMensajesEntrada.Dequeue() : string.Empty;
-                    if ( EsCabeceraMensaje(vlSiquiente) )
+                    vlSiguiente = vgMensajesEntrada.Count > 0 ? vgMensajesEntrada.Dequeue() : string.Empty;
+                    if ( EsCabeceraMensaje(vlSiguiente) )
                     {
-                        vlMensajeGSM.ContenidoMultiple.Add(CrearMensajeEntrada(vlSiquiente));
+                        vlMensajeGSM.ContenidoMultiple.Add(CrearMensajeEntrada(vlSiguiente));
                     }
                     else
                     {
-                        vlMensajeGSM.ContenidoMensaje += vlSiquiente;
+                        vlMensajeGSM.ContenidoMensaje += vlSiguiente;
                     }
-                } while (!EsFinDeMensaje(vlSiquiente));
+                } while (!EsFinDeMensaje(vlSiguiente));
             }
             return vlMensajeGSM;
         }

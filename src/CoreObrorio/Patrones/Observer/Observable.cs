@@ -5,7 +5,7 @@ namespace CoreObrorio.Patrones.Observer
     public abstract class Observable : ObrorioBase
     {
         private NotificacionObservable vgEventoNotificacionObservable;
-        private System.Timers.Timer vgTerporizador;
+        private System.Timers.Timer vgTemporizador;
         public Observable(ILog piLog) : base(piLog) { }
         public event NotificacionObservable EventoNotificacionObservable
         {
@@ -16,28 +16,28 @@ namespace CoreObrorio.Patrones.Observer
         #region Metodos
         public void ConfigurarTemporizador(double piIntervalo)
         {
-            vgTerporizador = new System.Timers.Timer(piIntervalo);
+            vgTemporizador = new System.Timers.Timer(piIntervalo);
         }
         public void AgregarObservador(IObservador piObservador)
         {
             vgEventoNotificacionObservable += piObservador.ReaccionObservador;
-            if (vgTerporizador != null)
+            if (vgTemporizador != null)
             {
-                vgTerporizador.Elapsed -= new System.Timers.ElapsedEventHandler(vgTerporizador_Elapsed);
-                vgTerporizador.Elapsed += new System.Timers.ElapsedEventHandler(vgTerporizador_Elapsed);
-                vgTerporizador.Start();                
+                vgTemporizador.Elapsed -= new System.Timers.ElapsedEventHandler(vgTemporizador_Elapsed);
+                vgTemporizador.Elapsed += new System.Timers.ElapsedEventHandler(vgTemporizador_Elapsed);
+                vgTemporizador.Start();                
             }
         }
-        private void vgTerporizador_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
+        private void vgTemporizador_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
         {
             Notify(new EventArgs());
         }
         public void EliminarObservador(IObservador piObservador)
         {
             vgEventoNotificacionObservable -= piObservador.ReaccionObservador;
-            if (vgTerporizador != null && vgEventoNotificacionObservable == null)
+            if (vgTemporizador != null && vgEventoNotificacionObservable == null)
             {
-                vgTerporizador.Stop();
+                vgTemporizador.Stop();
             }
         }
         internal void Notify(EventArgs args)

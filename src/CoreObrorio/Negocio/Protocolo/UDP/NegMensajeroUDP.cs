@@ -367,7 +367,7 @@ namespace CoreObrorio.Negocio.Protocolo.UDP
                             break;
                         case TipoMensajeUDP.CambiarEstadoSalidaDigitalUnica:
                             vlCargaDatos.Add(vgMensajeUDP.NumeroSalidaDigital);
-                            vlCargaDatos.Add(vgMensajeUDP.EstadoSalidaDigita);
+                            vlCargaDatos.Add(vgMensajeUDP.EstadoSalidaDigital);
                             vlCargaDatos.Add(vgMensajeUDP.SegundosRetornoEstadoOriginal);
                             break;
                         case TipoMensajeUDP.CambiarEstadoSalidasDigitalesGrupo:
@@ -609,7 +609,7 @@ namespace CoreObrorio.Negocio.Protocolo.UDP
                 {
                     case TipoMensajeUDP.CambiarEstadoSalidaDigitalUnica:
                         poMensaje.NumeroSalidaDigital = piDispositivo.Cerraduras[0].NumeroPuertoDispositivo;
-                        poMensaje.EstadoSalidaDigita = poMensaje.Operacion.TipoOperacion == TipoOperacion.AbrirPuerta ? (Byte)1 : (Byte)0;
+                        poMensaje.EstadoSalidaDigital = poMensaje.Operacion.TipoOperacion == TipoOperacion.AbrirPuerta ? (Byte)1 : (Byte)0;
                         poMensaje.SegundosRetornoEstadoOriginal = piDispositivo.Cerraduras[0].TiempoRetorno;
                         break;
                     case TipoMensajeUDP.CambiarEstadoSalidasDigitalesGrupo:

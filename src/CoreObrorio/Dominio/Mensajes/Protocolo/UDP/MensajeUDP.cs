@@ -47,7 +47,7 @@ namespace CoreObrorio.Dominio.Mensajes.Protocolo.UDP
         public byte IdDispositivoParteBaja { get; set; }
         public byte IdDispositivoParteAlta { get; set; }
         public byte NumeroSalidaDigital { get; set; }
-        public byte EstadoSalidaDigita { get; set; }
+        public byte EstadoSalidaDigital { get; set; }
         public byte SegundosRetornoEstadoOriginal { get; set; }
         private int vgIdDispositivoCompleto = 0;
         public int IdDispositivoCompleto
@@ -136,7 +136,7 @@ namespace CoreObrorio.Dominio.Mensajes.Protocolo.UDP
 		public byte MascaraParte4{ get; set; }
 
         public byte TamanoCargaDatos { get; set; }
-        #region Binario Python
+        #region Operacion
         public Operacion Operacion { get; set; }
         #endregion
         private bool vgCreadoChecksum = false;
