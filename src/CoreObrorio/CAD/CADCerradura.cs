@@ -24,7 +24,6 @@ namespace CoreObrorio.CAD
             List<Cerradura> loCerraduras = new List<Cerradura>();
             try
             {
-                int liIdPuerta;
                 SqlCommand loCommand;
                 SqlDataReader loReader;
                 Cerradura loCerradura;
@@ -32,11 +31,10 @@ namespace CoreObrorio.CAD
                 SingletonConex.Instancia.Open();
                 foreach (int p_IdPuerta in piIdPuerta)
                 {
-                    liIdPuerta = p_IdPuerta;
                     loCommand = SingletonConex.Instancia.CreateCommand();
                     loCommand.CommandType = CommandType.StoredProcedure;
                     loCommand.CommandText = "uspCargarCerradurasActivasXIdPuerta";
-                    loCommand.Parameters.Add(new SqlParameter("@IdPuerta", liIdPuerta));
+                    loCommand.Parameters.Add(new SqlParameter("@IdPuerta", p_IdPuerta));
                     loReader = loCommand.ExecuteReader();
                     while (loReader.Read())
                     {

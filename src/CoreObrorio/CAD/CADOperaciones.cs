@@ -25,17 +25,15 @@ namespace CoreObrorio.CAD
             try
             {
                 SqlCommand loCommand;
-                TipoAlimentacion loTipoAlimentacion;
                 SingletonConex.Instancia.Open();
                 loTransaction = SingletonConex.Instancia.BeginTransaction();
                 foreach (TipoOperacion p_TipoOperacion in piTiposOperacion)
                 {
-                    loTipoAlimentacion = (TipoAlimentacion)p_TipoOperacion;
                     loCommand = SingletonConex.Instancia.CreateCommand();
                     loCommand.Transaction = loTransaction;
                     loCommand.CommandType = CommandType.StoredProcedure;
                     loCommand.CommandText = "uspAbortarOperacion";
-                    loCommand.Parameters.Add(new SqlParameter("@TipoOperacion", (int)loTipoAlimentacion));
+                    loCommand.Parameters.Add(new SqlParameter("@TipoOperacion", (int)p_TipoOperacion));
                     loCommand.Parameters.Add(new SqlParameter("@Observacion", piMotivoAborto));
                     loCommand.ExecuteNonQuery();
                 }

@@ -51,8 +51,7 @@ namespace CoreObrorio.Negocio
 
         private void NotificadorOperaciones() 
         {
-            List<Operacion> loOperaciones = new List<Operacion>();
-            loOperaciones = this.vgCadOperaciones.CargarOperaciones(EstadoOperacion.Iniciada);
+            List<Operacion> loOperaciones = this.vgCadOperaciones.CargarOperaciones(EstadoOperacion.Iniciada);
             foreach (Operacion p_oOperacion in loOperaciones)
             {
                 

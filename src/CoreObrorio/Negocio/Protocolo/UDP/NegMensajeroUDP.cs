@@ -268,8 +268,6 @@ namespace CoreObrorio.Negocio.Protocolo.UDP
         private int InterpretarIdDispositivoCompleto(byte piIdentificadorBajo, byte piIdentificadorAlto)
         {
             Byte[] vlIdentificador = new Byte[4];
-            vlIdentificador[0] = 0;
-            vlIdentificador[1] = 0;
             vlIdentificador[1] = piIdentificadorAlto;
             vlIdentificador[0] = piIdentificadorBajo;
             return System.BitConverter.ToInt32(vlIdentificador, 0);
@@ -351,7 +349,7 @@ namespace CoreObrorio.Negocio.Protocolo.UDP
             try
             {
                 vgMensajeUDP.NumeroClaveEncriptar = ObtenerLlaveAleatoria();
-                vlMensaje.AddRange(new Byte[] { vgMensajeUDP.NumeroClaveEncriptar, vgMensajeUDP.IdCliente, vgMensajeUDP.IdDispositivoParteBaja, vgMensajeUDP.IdDispositivoParteAlta, Convert.ToByte((object)vgMensajeUDP.TipoEstacionEnviaMensaje), Convert.ToByte((object)vgMensajeUDP.TipoMensajeUDP) });
+                vlMensaje.AddRange(new Byte[] { vgMensajeUDP.NumeroClaveEncriptar, vgMensajeUDP.IdCliente, vgMensajeUDP.IdDispositivoParteBaja, vgMensajeUDP.IdDispositivoParteAlta, Convert.ToByte(vgMensajeUDP.TipoEstacionEnviaMensaje), Convert.ToByte(vgMensajeUDP.TipoMensajeUDP) });
 
                 if (vgMensajeUDP != null)
                 {
@@ -409,7 +407,7 @@ namespace CoreObrorio.Negocio.Protocolo.UDP
                             vlCargaDatos.Add(vgMensajeUDP.SegundosAlto);
                             break;
                         case TipoMensajeUDP.CambiarEstadoEntradaAlimentacion:
-                            vlCargaDatos.Add(Convert.ToByte((object)vgMensajeUDP.TipoAlimentacion));
+                            vlCargaDatos.Add(Convert.ToByte(vgMensajeUDP.TipoAlimentacion));
                             break;
                         case TipoMensajeUDP.LeerMemoriaEventos:
                             vlCargaDatos.Add(vgMensajeUDP.NumeroMensaje);
